@@ -41,9 +41,10 @@ namespace Zentevik.GALNENIA.SpeechExec.Common.Utility
 	public static class SEERootDirHelper
 	{
 		/// <summary>
-		/// Throws when SEERoot, its ServerConfig/Config or its ServerConfig/Users folder is missing.
+		/// Throws when SEERoot, its ServerConfig/Config or its ServerConfig/Users folder is missing, whatever
+		/// element and flags are asked for.
 		/// </summary>
-		public static void ValidateSEERootDirectoryElement(string seeRoot, SEERootDirElementEnum element, int timeoutSeconds)
+		public static void ValidateSEERootDirectoryElement(string seeRoot, SEERootDirElementEnum element, int checkFlags)
 		{
 			foreach (var folder in new[] { seeRoot, GroupSettingsManager.GetConfigDirectoryPath(seeRoot), GroupSettingsManager.GetUsersDirectoryPath(seeRoot) })
 			{

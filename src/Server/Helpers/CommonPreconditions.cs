@@ -184,7 +184,7 @@ namespace SEESRServerCommon.Server.Helpers
                     }
                     catch (Exception)
                     {
-                        Trace.LogErrorC($"Failed to get setting value for {nameof(SettingIDs.SR_SpeechKit_SRServerWatchFirstLevelSubfolders)}", null, "CheckSRServerInputFolderValidity");
+                        Trace.LogErrorC($"Failed to get setting value for {nameof(SettingIDs.SR_SpeechKit_SRServerWatchedSubfolderLevels)}", null, "CheckSRServerInputFolderValidity");
                         throw;
                     }
                 }
