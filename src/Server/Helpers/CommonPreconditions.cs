@@ -149,11 +149,12 @@ namespace SEESRServerCommon.Server.Helpers
         public static string GetWindowsUserName()
         {
             Trace.LogEnter("CommonPreconditions", "GetWindowsUserName");
-            WindowsIdentity ident = WindowsIdentity.GetCurrent();
-            
-            return ident.Name.Contains('\\') ? 
-                ident.Name.Substring(ident.Name.IndexOf('\\') + 1) : 
-                ident.Name;
+            using (WindowsIdentity ident = WindowsIdentity.GetCurrent())
+            {
+                return ident.Name.Contains('\\') ? 
+                    ident.Name.Substring(ident.Name.IndexOf('\\') + 1) : 
+                    ident.Name;
+            }
         }
 
         public SRServerPrecondition CheckSRServerInputFolderValidity(SettingID inputFolderSettingID)

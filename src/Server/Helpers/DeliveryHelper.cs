@@ -82,8 +82,9 @@ namespace SEESRServerCommon.Server.Helpers
 		public void SendMail(string nameOfSender, string to, string subject, string textBody)
 		{
 			var profileColl = UserSettingsController.I.GetProfileColl(SettingIDs.WL_EMailProfiles);
-			// When no profile has this name, nothing is sent and no error is raised.
-			if (profileColl.Exists(SRServerSMTPProfileName))
+			// When the setting is not configured or no profile has this name, nothing is sent and
+			// no error is raised.
+			if (profileColl != null && profileColl.Exists(SRServerSMTPProfileName))
 			{
 				var profile = profileColl[SRServerSMTPProfileName] as EMailProfileBase;
 
