@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
-using SEESRServerCommon.Logging;
 using SEESRServerCommon.Server.Helpers;
 using SEESRServerCommon.Server.Licensing;
 using SEESRServerCommon.Server.Settings;
@@ -16,11 +15,6 @@ namespace SEESRServerCommon.Tests
 {
 	public class PreconditionsTests
 	{
-		private static bool CheckCommonPreconditions()
-		{
-			return new PreconditionsHelper().CheckBlockingPreconditions(new EventLogger(), new CommonPreconditions().GetCommonPreconditionFunctions());
-		}
-
 		private static List<SRServerPrecondition> CheckDictationProperties(params string[] dictPropIDs)
 		{
 			List<SRServerPrecondition> results = null;
@@ -39,14 +33,14 @@ namespace SEESRServerCommon.Tests
 		public void CommonPreconditions_PassOnAGoodSEERoot()
 		{
 			TestSEERoot.Create();
-			Assert.True(CheckCommonPreconditions());
+			Assert.True(TestSEERoot.CheckCommonPreconditions());
 		}
 
 		[Fact]
 		public void CommonPreconditions_FailWithoutTheUserProfile()
 		{
 			File.Delete(TestSEERoot.ProfilePath(TestSEERoot.Create()));
-			Assert.False(CheckCommonPreconditions());
+			Assert.False(TestSEERoot.CheckCommonPreconditions());
 		}
 
 		[Fact]
@@ -54,7 +48,7 @@ namespace SEESRServerCommon.Tests
 		{
 			TestSEERoot.Create();
 			Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Zentevik\SpeechExec", true).DeleteValue("SEERoot");
-			Assert.False(CheckCommonPreconditions());
+			Assert.False(TestSEERoot.CheckCommonPreconditions());
 		}
 
 		[Fact]

@@ -38,8 +38,13 @@ namespace SEESRServerCommon.Tests
 		public static string Start(params (string ID, string Value)[] userSettings)
 		{
 			var seeRoot = Create(userSettings);
-			Assert.True(new PreconditionsHelper().CheckBlockingPreconditions(new EventLogger(), new CommonPreconditions().GetCommonPreconditionFunctions()));
+			Assert.True(CheckCommonPreconditions());
 			return seeRoot;
+		}
+
+		public static bool CheckCommonPreconditions()
+		{
+			return new PreconditionsHelper().CheckBlockingPreconditions(new EventLogger(), new CommonPreconditions().GetCommonPreconditionFunctions());
 		}
 
 		public static string ProfilePath(string seeRoot)
