@@ -48,10 +48,10 @@ namespace SEESRServerCommon.Server
             // the time out for the system is 2 minutes
             // if we do not quit within the 2 minutes (Worker) it will crash! 
             // during stress testing, it looks like this is not enough
-            int numtrays = 100;
-            for (int i = 0; i < numtrays; i++)
+            int numTries = 100;
+            for (int i = 0; i < numTries; i++)
             {
-                Zentevik.GALNENIA.SpeechExec.Trace.LogDebug("Waiting for _isWorkerThreadStopped: " + (numtrays - i).ToString());
+                Zentevik.GALNENIA.SpeechExec.Trace.LogDebug("Waiting for _isWorkerThreadStopped: " + (numTries - i).ToString());
                 // we can not block in here... because this is using many times after Stop has been called   
                 if (m_isWorkerThreadStopped.WaitOne(TimeSpan.FromSeconds(1)))
                 {
@@ -91,8 +91,8 @@ namespace SEESRServerCommon.Server
             try
             {
                 Zentevik.GALNENIA.SpeechExec.Trace.Log("Initializing application analytics");
-                var tERootPathFlag = Zentevik.GALNENIA.SpeechExec.Common.SystemSettings.CommonRegistrySettings.CommonInstance.SEERoot;
-                var readOnlyRepositorySettings = new Zentevik.GALNENIA.SpeechExec.Common.SystemSettings.Enterprise.ReadOnlyRepositorySettings(tERootPathFlag);
+                var seeRootPath = Zentevik.GALNENIA.SpeechExec.Common.SystemSettings.CommonRegistrySettings.CommonInstance.SEERoot;
+                var readOnlyRepositorySettings = new Zentevik.GALNENIA.SpeechExec.Common.SystemSettings.Enterprise.ReadOnlyRepositorySettings(seeRootPath);
                 SpeechExec.Analytics.SEETelemetry.Initialize(SpeechExec.Analytics.TelemetryClientApp.SRServer, readOnlyRepositorySettings.TE);
                 SpeechExec.Analytics.SEETelemetry.TrackEvent(SpeechExec.Analytics.SEETelemetryConstants.SEETelemetryEvent_SRServerStarted, telemetryProperties);
             }
