@@ -71,7 +71,7 @@ namespace SEESRServerCommon.Server.Helpers
 			}
 		}
 
-		public static bool TryToCreateFolderSafe(string dispatchedSRJobsRootFolder)
+		public static bool TryToCreateFolderSafe(string folderPath)
 		{
 			Trace.LogEnter("InputFolderHelper", "TryToCreateFolderSafe");
 
@@ -79,7 +79,7 @@ namespace SEESRServerCommon.Server.Helpers
 			{
 				// CreateDirectory also creates any missing parent folders and succeeds when the
 				// folder already exists.
-				Directory.CreateDirectory(dispatchedSRJobsRootFolder);
+				Directory.CreateDirectory(folderPath);
 				return true;
 			}
 			catch (Exception ex)
@@ -89,7 +89,7 @@ namespace SEESRServerCommon.Server.Helpers
 			}
 		}
 
-		private static FolderExistsResult CheckFolderExists(string dispatchedSRJobsRootFolder)
+		private static FolderExistsResult CheckFolderExists(string folderPath)
 		{
 			Trace.LogEnter("InputFolderHelper", "CheckFolderExists");
 
@@ -97,7 +97,7 @@ namespace SEESRServerCommon.Server.Helpers
 
 			try
 			{
-				if (Directory.Exists(dispatchedSRJobsRootFolder))
+				if (Directory.Exists(folderPath))
 				{
 					return FolderExistsResult.ExistsQueried;
 				}
