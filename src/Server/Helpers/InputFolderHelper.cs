@@ -93,8 +93,6 @@ namespace SEESRServerCommon.Server.Helpers
 		{
 			Trace.LogEnter("InputFolderHelper", "CheckFolderExists");
 
-			var result = FolderExistsResult.FailedToQuery;
-
 			try
 			{
 				if (Directory.Exists(folderPath))
@@ -112,7 +110,7 @@ namespace SEESRServerCommon.Server.Helpers
 				Trace.LogDebug(ex);
 			}
 
-			return result;
+			return FolderExistsResult.FailedToQuery;
 		}
 
 		private static string GenerateJobTempFolderName()

@@ -91,9 +91,7 @@ namespace SEESRServerCommon.Server.Settings
                 return null;
             }
 
-            ProfileCollection davColl = XMLProfileListHelper.fromBase64(item.Value);
-
-            return davColl;
+            return XMLProfileListHelper.fromBase64(item.Value);
         }
 
         public ProfileCollection GetAllAuthorProfiles()
